@@ -1,0 +1,19 @@
+using Xunit;
+
+namespace TextureEncoder
+{
+    public class TextureEncoderConfigurationTests
+    {
+        [Fact]
+        public void NewConfigurationHasItsDefaults()
+        {
+            var config = new TextureEncoderConfiguration();
+            Assert.True(config.BuildMips);
+            Assert.True(config.Savecolordata);
+            Assert.Equal(1f, config.XScale);
+            Assert.Equal(1f, config.YScale);
+            Assert.False(config.Compress);
+            Assert.Equal(0, config.Width);
+        }
+    }
+}
