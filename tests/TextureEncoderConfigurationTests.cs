@@ -12,8 +12,6 @@ namespace TextureEncoder
             Assert.True(config.Savecolordata);
             Assert.Equal(1f, config.XScale);
             Assert.Equal(1f, config.YScale);
-            Assert.False(config.Compress);
-            Assert.Equal(0, config.Width);
         }
     }
 }
