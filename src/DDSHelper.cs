@@ -71,7 +71,7 @@ namespace TextureEncoder
         public static void WriteDDSHeader(Stream destination, DDSFormats format, uint width, uint height, bool usemips = false, int minmipsize = 4)
         {
             // An unlisted format leaves BlockSize 0, which makes dwLinearSize 0.
-            uint BlockSize = 0, fourCC = 0, pfFlags = DDPF_FOURCC | DDPF_RGB;
+            uint BlockSize = 0, fourCC = 0, pfFlags = DDPF_FOURCC;
             switch (format)
             {
                 case DDSFormats.DXT1: BlockSize = 8; fourCC = FOURCC_DXT1; break;
@@ -88,7 +88,7 @@ namespace TextureEncoder
 
             writer.Write((UInt32)124); // dwSize
 
-            UInt32 mipcount = 0;
+            UInt32 mipcount = usemips ? 1u : 0u;
             UInt32 flags = DDSD_CAPS | DDSD_WIDTH | DDSD_HEIGHT | DDSD_PIXELFORMAT | DDSD_LINEARSIZE;
             if (usemips)
             {
@@ -104,8 +104,9 @@ namespace TextureEncoder
             {
 
                 // Each level halves both sides with a floor of 1, and the loop stops once both
-                // sides are at or below minmipsize. Example: 16x16 with minmipsize 4 adds 8x8
-                // only, so mipcount is 1 and the size is 16*8 + 4*8 = 160 bytes with DXT1.
+                // sides are at or below minmipsize, or after the 1x1 level. Example: 16x16 with
+                // minmipsize 4 adds 8x8 only, so mipcount is 2 and the size is 16*8 + 4*8 = 160
+                // bytes with DXT1.
                 UInt32 wd = width>>1, hd = height >> 1;
                 if (wd < 1) wd = 1;
                 if (hd < 1) hd = 1;
@@ -113,6 +114,7 @@ namespace TextureEncoder
                 {
                     mipcount++;
                     linearsize += (UInt32)CalculateCompressedSize(wd, hd, BlockSize);
+                    if (wd == 1 && hd == 1) break;
                     wd >>= 1;
                     if (wd < 1) wd = 1;
                     hd >>= 1;
@@ -123,7 +125,7 @@ namespace TextureEncoder
 
             writer.Write((UInt32)0); // dwDepth
 
-            // Counts only the added levels, not the top level, and stays 0 without mips.
+            // Counts the top level and each added level, and stays 0 without mips.
             writer.Write((UInt32)mipcount); // dwMipMapCount
 
             writer.Write((UInt32)0);    // dwAlphaBitDepth

@@ -42,7 +42,7 @@ namespace TextureEncoder
             Assert.Equal(0u, h[7]);
             Assert.All(h[8..19], w => Assert.Equal(0u, w));
             Assert.Equal(32u, h[19]);
-            Assert.Equal(0x44u, h[20]); // FOURCC | RGB
+            Assert.Equal(0x4u, h[20]); // FOURCC
             Assert.Equal("DXT1", FourCC(h[21]));
             Assert.All(h[22..27], w => Assert.Equal(0u, w));
             Assert.Equal(0x1000u, h[27]);
@@ -51,14 +51,16 @@ namespace TextureEncoder
 
         /// <summary>
         /// 16x16 adds 8x8 only; 64x4 adds 32x2, 16x1 and 8x1, the height held at 1, until the
-        /// width reaches minmipsize.
+        /// width reaches minmipsize. With minmipsize 0, 4x4 adds 2x2 and 1x1 and stops there.
+        /// The mip count includes the top level.
         /// </summary>
         [Theory]
-        [InlineData(16u, 16u, 160u, 1u)]
-        [InlineData(64u, 4u, 240u, 3u)]
-        public void MipChainAddsLevelsUntilBothSidesReachMinMipSize(uint width, uint height, uint linearsize, uint mipcount)
+        [InlineData(16u, 16u, 4, 160u, 2u)]
+        [InlineData(64u, 4u, 4, 240u, 4u)]
+        [InlineData(4u, 4u, 0, 24u, 3u)]
+        public void MipChainAddsLevelsUntilBothSidesReachMinMipSize(uint width, uint height, int minmipsize, uint linearsize, uint mipcount)
         {
-            var h = Header(DDSHelper.DDSFormats.DXT1, width, height, true, 4);
+            var h = Header(DDSHelper.DDSFormats.DXT1, width, height, true, minmipsize);
             Assert.Equal(0x000A1007u, h[2]); // adds MIPMAPCOUNT
             Assert.Equal(linearsize, h[5]);
             Assert.Equal(mipcount, h[7]);
@@ -73,7 +75,7 @@ namespace TextureEncoder
             var h = Header(format, 10, 6);
             Assert.Equal(32, h.Length);
             Assert.Equal(96u, h[5]);
-            Assert.Equal(0x45u, h[20]); // adds ALPHAPIXELS
+            Assert.Equal(0x5u, h[20]); // adds ALPHAPIXELS
             Assert.Equal(fourCC, FourCC(h[21]));
         }
 
@@ -83,7 +85,7 @@ namespace TextureEncoder
             var h = Header(DDSHelper.DDSFormats.BC7, 256, 128);
             Assert.Equal(37, h.Length);
             Assert.Equal(32768u, h[5]); // 64*32 blocks of 16 bytes
-            Assert.Equal(0x45u, h[20]);
+            Assert.Equal(0x5u, h[20]);
             Assert.Equal("DX10", FourCC(h[21]));
             Assert.Equal(new uint[] { 98, 3, 0, 1, 0 }, h[32..37]);
         }
