@@ -95,11 +95,11 @@ namespace TextureEncoder
                 flags |= DDSD_MIPMAPCOUNT;
             }
              writer.Write(flags); // dwFlags
-            writer.Write((UInt32)height); // dwHeight
-            writer.Write((UInt32)width); // dwWidth
+            writer.Write(height); // dwHeight
+            writer.Write(width); // dwWidth
 
             // With mips, dwLinearSize is the total bytes of every level, not only the top one.
-            UInt32 linearsize = (UInt32)CalculateCompressedSize(width, height, BlockSize);
+            UInt32 linearsize = CalculateCompressedSize(width, height, BlockSize);
             if (usemips)
             {
 
@@ -113,7 +113,7 @@ namespace TextureEncoder
                 while (wd > minmipsize || hd > minmipsize)
                 {
                     mipcount++;
-                    linearsize += (UInt32)CalculateCompressedSize(wd, hd, BlockSize);
+                    linearsize += CalculateCompressedSize(wd, hd, BlockSize);
                     if (wd == 1 && hd == 1) break;
                     wd >>= 1;
                     if (wd < 1) wd = 1;
@@ -126,7 +126,7 @@ namespace TextureEncoder
             writer.Write((UInt32)0); // dwDepth
 
             // Counts the top level and each added level, and stays 0 without mips.
-            writer.Write((UInt32)mipcount); // dwMipMapCount
+            writer.Write(mipcount); // dwMipMapCount
 
             writer.Write((UInt32)0);    // dwAlphaBitDepth
 
@@ -156,7 +156,7 @@ namespace TextureEncoder
             writer.Write((UInt32)0);    // dwABitMask
 
             // Mipmapped textures need COMPLEX together with MIPMAP.
-            writer.Write((UInt32)(DDSCAPS_TEXTURE | (usemips?(DDSCAPS_MIPMAP|DDSCAPS_COMPLEX):0))); // dwSurfaceFlags
+            writer.Write(DDSCAPS_TEXTURE | (usemips?(DDSCAPS_MIPMAP|DDSCAPS_COMPLEX):0)); // dwSurfaceFlags
             writer.Write((UInt32)0);    // dwCubemapFlags
 
             writer.Write((UInt32)0);    // dwReserved2
