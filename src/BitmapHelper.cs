@@ -40,8 +40,8 @@ namespace TextureEncoder
         public static double GetOutputRatio(int W, int H, int OUTW, int OUTH)
         {
             
-            var t1 = ((double)OUTW / (double)W);
-            var t2 = ((double)OUTH / (double)H);
+            var t1 = ((double)OUTW / W);
+            var t2 = ((double)OUTH / H);
             if (t1 > t2)
                 return t1;
             return t2;
@@ -68,8 +68,7 @@ namespace TextureEncoder
                     case ImageType.PNG: encoder = new PngBitmapEncoder(); break;
                     case ImageType.TIF: encoder = new TiffBitmapEncoder(); break;
                 }
-                var t = bitmap;
-                encoder.Frames.Add(BitmapFrame.Create(t));
+                encoder.Frames.Add(BitmapFrame.Create(bitmap));
                 encoder.Save(ms);
                 data = ms.ToArray();
             }
