@@ -41,13 +41,13 @@ namespace TextureEncoder
         /// </summary>
         public bool Compress { get => compress; set => compress = value; }
 
-        private bool uSEBC7;
+        private bool useBC7;
 
         /// <summary>
         /// [Flags]
         /// Whether to use BC7 for high quality
         /// </summary>
-        public bool USEBC7 { get => uSEBC7; set => uSEBC7 = value; }
+        public bool USEBC7 { get => useBC7; set => useBC7 = value; }
 
         private bool useExistingMaterial;
 
